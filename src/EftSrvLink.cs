@@ -8,34 +8,6 @@ using DrameNo.Sockets;
 
 namespace DrameNo
 {
-    public delegate void OnSocketRecvEvent(object sender, string msg);
-    public delegate void OnConnectMessageEvent(object sender, EFTSRVMsgConnectResp msg);
-    public delegate void OnHelloEvent(object sender, EFTSRVMsgHello msg);
-    public delegate void OnLinkManagementEvent(object sender, EFTSRVMsgLinkManagement msg);
-    public delegate void OnStatsGeneralEvent(object sender, EFTSRVMsgStatsGeneral msg);
-    public delegate void OnStatsRouteListEvent(object sender, EFTSRVMsgStatsRouteList msg);
-    public delegate void OnStatsLinkListEvent(object sender, EFTSRVMsgStatsLinkList msg);
-    public delegate void OnStatsLineListEvent(object sender, EFTSRVMsgStatsLineList msg);
-    public delegate void OnStatsClientListEvent(object sender, EFTSRVMsgStatsClientList msg);
-    public delegate void OnStatsLinkPropertiesEvent(object sender, EFTSRVMsgStatsLinkProperties msg);
-    public delegate void OnStatsLinePropertiesEvent(object sender, EFTSRVMsgStatsLineProperties msg);
-    public delegate void OnExceptionCountEvent(object sender, EFTSRVMsgExceptionCount msg);
-    public delegate void OnExceptionListEvent(object sender, EFTSRVMsgExceptionList msg);
-    public delegate void OnAS2805Event(object sender, EFTSRVMsgAS2805 msg);
-    public delegate void OnRemoteRegistryEvent(object sender, EFTSRVMsgRemoteRegistry msg);
-    public delegate void OnRemoteRegistryReloadEvent(object sender, EFTSRVMsgRemoteRegistryReload msg);
-    public delegate void OnStatsConfigServerPageEvent(object sender, EFTSRVMsgStatsConfigServerPage msg);
-    public delegate void OnStatsResetStatisticsEvent(object sender, EFTSRVMsgStatsResetStatistics msg);
-    public delegate void OnStatsInsertRouteEvent(object sender, EFTSRVMsgStatsInsertRoute msg);
-    public delegate void OnStatsDeleteRouteEvent(object sender, EFTSRVMsgStatsDeleteRoute msg);
-    public delegate void OnStatsInsertLinkEvent(object sender, EFTSRVMsgStatsInsertLink msg);
-    public delegate void OnStatsDeleteLinkEvent(object sender, EFTSRVMsgStatsDeleteLink msg);
-    public delegate void OnStatsInsertLineEvent(object sender, EFTSRVMsgStatsInsertLine msg);
-    public delegate void OnStatsDeleteLineEvent(object sender, EFTSRVMsgStatsDeleteLine msg);
-    public delegate void OnStatsStartStopLineEvent(object sender, EFTSRVMsgStatsStartStopLine msg);
-    public delegate void OnStatsSetupTraceEvent(object sender, EFTSRVMsgStatsSetupTrace msg);
-    public delegate void OnStatsHostIDListForIPLineEvent(object sender, EFTSRVMsgStatsHostIDListForIPLine msg);
-
     //-----------
     public class EftSrvLink
     {
@@ -277,7 +249,7 @@ namespace DrameNo
         {
             MemoryStream stream = new MemoryStream();
             clientSck.Receive(stream);
-            string recvData = DirectEncoding.DIRECT.GetString(stream.GetBuffer());
+            string recvData = DirectEncoding.DIRECT.GetString(stream.ToArray());
             if (expectingMoreData)
             {
                 sckRecvBuffer += recvData;
@@ -1343,7 +1315,7 @@ namespace DrameNo
             {
                 int numHostIDs = StrToIntDef(data.Substring(index, 2), 0);
                 index += 2;
-                for (int i = 0; i < numHostIDs && index < data.Length; i += 28)
+                for (int i = 0; i < numHostIDs && index < data.Length; i++)
                 {
                     if (data.Length < index + 28)
                         break;
@@ -1824,7 +1796,7 @@ namespace DrameNo
                         if (!allOK)
                             break;
                         eftBackup.Lines[i] = ((EFTSRVMsgStatsLineProperties)msg).Line;
-                        if (((int)line.LineType == (int)LineTypeEnum.IP)
+                        if (((int)line.LineType == (int)LineTypeEnum.TCPIP)
                             && (eftServerVersion != null) 
                             && (eftServerVersion >= new Version("4.2.5.35")))
                         {

@@ -47,7 +47,8 @@ namespace DrameNo
 		EXC_EFTSRV_START			= 5000,
 		EXC_CLIENT_COUNT_TO_ZERO	= 5001,
 		EXC_EFTSRV_REBOOT_LISTEN	= 5002,
-		EXC_EFTSRV_REBOOT_CLIENT_ZERO = 5003
+		EXC_EFTSRV_REBOOT_CLIENT_ZERO = 5003,
+		SEND_FAIL					= 5004
 	};
 	#endregion
 
@@ -94,7 +95,8 @@ namespace DrameNo
 	{
 		None	=  0,
 		TPDU	=  1,
-		CNP		=  2
+		CNP		=  2,
+		INTER_BYTE	=  3
 	}
 
 	#endregion

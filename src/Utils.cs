@@ -569,13 +569,14 @@ namespace DrameNo
     public class LineHeaderTypeEnumConverter : TypeConverter
     {
         /// <summary>
-        /// Numeric header codes 0, 1 and 2 map by position to the enum's values.
+        /// Numeric header codes 0 to 3 map by position to the enum's values.
         /// </summary>
         private int[] lineHeaderTypeEnumIntTypes =
 		{
 			0,
 			1,
 			2,
+			3,
 		};        
         
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
