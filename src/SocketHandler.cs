@@ -191,7 +191,7 @@ namespace DrameNo
             {
                 foreach (Socket socket in sendSocketArray)
                 {
-                    if (socket.RemoteEndPoint == aSocket.RemoteEndPoint)
+                    if (socket.RemoteEndPoint.Equals(aSocket.RemoteEndPoint))
                         return;
                 }
 
@@ -213,7 +213,7 @@ namespace DrameNo
             {
                 foreach (Socket socket in sendSocketArray)
                 {
-                    if (socket.RemoteEndPoint == remoteEndPoint)
+                    if (socket.RemoteEndPoint.Equals(remoteEndPoint))
                         return socket;
                 }
             }

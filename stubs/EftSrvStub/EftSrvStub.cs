@@ -146,7 +146,7 @@ namespace DrameNo.Stubs
             string blank = " ".PadRight(41);
             try
             {
-                Write(stream, '8', blank + version.PadRight(15));
+                Write(stream, '8', blank + version.PadRight(16));
                 Write(stream, '6', (server[2] + "").PadRight(8).Substring(0, 8).PadRight(41));
                 byte[] head = new byte[2];
                 while (ReadFully(stream, head, 2))
