@@ -427,7 +427,7 @@ namespace DrameNo
             sb.Append( lineDLLTranslate.ToString());
             sb.Append( lineDLLName.PadRight(40));
             sb.Append( lineNonEFTSRVMode.ToString("00"));
-            sb.Append( lineNonEFTSRVMode.ToString("00"));
+            sb.Append( lineNetID.ToString("00"));
             sb.Append( lineLocalAddress.PadRight(30));
             sb.Append( lineAutoRestart ? "1" : "0");
             sb.Append( LineDialRetries.ToString("00"));

@@ -426,7 +426,7 @@ namespace DrameNo
 			int s = whereClause.IndexOf("CONVERT(DATETIME, '") + 19;
 			int e = whereClause.IndexOf("', 3)", s);
 
-			if(s == -1 || s > e)
+			if(s < 19 || s > e)
 			{
 				return null;
 			}
@@ -437,7 +437,7 @@ namespace DrameNo
 			s = whereClause.IndexOf("CONVERT(DATETIME, '", e) + 19;
 			e = whereClause.IndexOf("', 3)", s);
 
-			if(s == -1 || s > e)
+			if(s < 19 || s > e)
 			{
 				return null;
 			}
