@@ -253,6 +253,8 @@ namespace DrameNo.Tests
             page.ServerIdent = "NEWIDENT";
             page.ServerPassword = "pw";
             Assert.Equal("00", link.DoConfigServerPageInline(page).ResponseCode);
+            Assert.Equal("00", Await<EFTSRVMsgStatsConfigServerPage>(h => link.OnConfigServerPage += (s, m) => h(m), () => link.DoConfigServerPage(page)).ResponseCode);
+            Assert.Equal("00", link.DoResetStatisticsInline(new EFTSRVMsgStatsResetStatisticsRequest()).ResponseCode);
             Assert.Equal("00", Await<EFTSRVMsgStatsResetStatistics>(h => link.OnResetStatistics += (s, m) => h(m),
                 () => link.DoResetStatistics(new EFTSRVMsgStatsResetStatisticsRequest())).ResponseCode);
             EFTSRVMsgStatsSetupTraceRequest trace = new EFTSRVMsgStatsSetupTraceRequest();
@@ -261,6 +263,7 @@ namespace DrameNo.Tests
             trace.TraceFilename = "new.trc";
             trace.ExceptionLogName = "new.exc";
             Assert.Equal("00", link.DoSetupTraceInline(trace).ResponseCode);
+            Assert.Equal("00", Await<EFTSRVMsgStatsSetupTrace>(h => link.OnSetupTrace += (s, m) => h(m), () => link.DoSetupTrace(trace)).ResponseCode);
 
             EFTSRVStats stats = link.DoStatsRequestInline(true).Stats;
             Assert.Equal("127.0.0.9", stats.ServerIPAddress);

@@ -127,6 +127,7 @@ namespace DrameNo.Tests
             link.Connected = true;
             TcpClient peer = server.AcceptTcpClient();
             NetworkStream stream = peer.GetStream();
+            stream.ReadTimeout = 5000;
 
             Assert.True(link.SendMessage("ping"));
             byte[] buffer = new byte[4];
