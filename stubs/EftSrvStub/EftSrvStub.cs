@@ -143,11 +143,11 @@ namespace DrameNo.Stubs
         void Serve(TcpClient client)
         {
             NetworkStream stream = client.GetStream();
-            string blank = " ".PadRight(41);
+            string blank = new string(' ', 41);
             try
             {
                 Write(stream, '8', blank + version.PadRight(16));
-                Write(stream, '6', (server[2] + "").PadRight(8).Substring(0, 8).PadRight(41));
+                Write(stream, '6', Pad(server[2], 8).PadRight(41));
                 byte[] head = new byte[2];
                 while (ReadFully(stream, head, 2))
                 {
