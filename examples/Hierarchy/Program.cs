@@ -45,6 +45,5 @@ namespace DrameNo.Examples
             foreach (EFTSRV child in server.Children)
                 Print(child, indent + "    ");
         }
-
     }
 }

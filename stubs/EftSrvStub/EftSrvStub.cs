@@ -239,7 +239,7 @@ namespace DrameNo.Stubs
                 case '2': return List(routes, r => Pad(r[0], 20) + Pad(r[1], 8) + Pad(r[2], 4) + Pad(r[5], 20));
                 case 'Z': return List(routes, r => Pad(r[0], 20) + Pad(r[1], 8) + Pad(r[2], 8) + Pad(r[3], 3) + Pad(r[4], 16) + Pad(r[5], 20));
                 case '3': return List(links, l => Pad(l[0], 20) + Pad(l[1], 20) + Pad(l[2].Split(',')[0], 27));
-                case '4': return List(lines, l => Pad(l.Name, 20) + Pad(l.Type, 20) + Prop(l, "priority") + Pad(l.Status, 20));
+                case '4': return List(lines, l => Pad(l.Name, 20) + Pad(l.Type, 20) + Prop(l, LineFields[0]) + Pad(l.Status, 20));
                 case '0':
                     int offset = int.Parse(req.Substring(3, 4)), count = int.Parse(req.Substring(7, 2));
                     return List(clients.Skip(offset).Take(count).ToList(),
@@ -269,9 +269,8 @@ namespace DrameNo.Stubs
                         req.Substring(57, 1), req.Substring(58, 40).Trim(), req.Substring(98, 9) };
                     return "00";
                 case 'c':
-                    string nii = req.Substring(72, 3);
                     return Insert(routes, Name(req, 0), new[] { Name(req, 20), req.Substring(48, 8),
-                        req.Substring(40, 8), nii, req.Substring(56, 16), Name(req, 75) }, r => r[0]);
+                        req.Substring(40, 8), req.Substring(72, 3), req.Substring(56, 16), Name(req, 75) }, r => r[0]);
                 case 'e':
                     int lineCount = int.Parse(req.Substring(40, 3));
                     string[] old = links.Find(l => l[0] == Name(req, 0));
@@ -326,7 +325,7 @@ namespace DrameNo.Stubs
             if (!found)
                 line = new Line { Name = name, Type = "UNKNOWN", Status = "Idle" };
             return (found ? "1" : "0") + Pad(line.Name, 20) + Pad(line.Type, 20) + Pad(line.Status, 20)
-                + string.Concat(LineFields.Select(f => Prop(line, f.Split(':')[0])))
+                + string.Concat(LineFields.Select(f => Prop(line, f)))
                 + Num(Value(line, "tx"), 8) + Num(Value(line, "rx"), 8);
         }
 
@@ -389,9 +388,10 @@ namespace DrameNo.Stubs
             return lines.Find(l => l.Name == name);
         }
 
-        static string Prop(Line line, string field)
+        // The wire text of one line property, from its "name:width" entry in LineFields.
+        static string Prop(Line line, string spec)
         {
-            string spec = LineFields.First(f => f.StartsWith(field + ":"));
+            string field = spec.Split(':')[0];
             int width = int.Parse(spec.Split(':')[1]);
             string value = Value(line, field);
             return NumericFields.Contains(field) || width == 1 ? Num(value, width) : Pad(value, width);
