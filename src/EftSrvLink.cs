@@ -1846,7 +1846,8 @@ namespace DrameNo
             if (Connect(ipAddress, port))
             {
                 lock (this)
-                    Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                    if (resultObj == null)
+                        Monitor.Wait(this, inlineFunctionTimeout);
                 r = (EFTSRVMsgConnectResp)resultObj;
             }
             OnConnectMessage -= code;
@@ -1868,7 +1869,7 @@ namespace DrameNo
             OnLineStatus += code;
             DoLineStatus(dialLine);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgLinkManagement)resultObj;
             OnLineStatus -= code;
             return r;
@@ -1881,7 +1882,7 @@ namespace DrameNo
             OnAS2805Resp += code;
             DoSendAS2805(data);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgAS2805)resultObj;
             OnAS2805Resp -= code;
             return r;
@@ -1901,7 +1902,7 @@ namespace DrameNo
             OnStatsGeneral += code;
             DoStatsRequest(extendedStats);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsGeneral)resultObj;
             OnStatsGeneral -= code;
             return r;
@@ -1921,7 +1922,7 @@ namespace DrameNo
             OnRouteList += code;
             DoRouteList(extendedRouteList);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsRouteList)resultObj;
             OnRouteList -= code;
             return r;
@@ -1934,7 +1935,7 @@ namespace DrameNo
             OnLinkList += code;
             DoLinkList();
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsLinkList)resultObj;
             OnLinkList -= code;
             return r;
@@ -1947,7 +1948,7 @@ namespace DrameNo
             OnLineList += code;
             DoLineList();
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsLineList)resultObj;
             OnLineList -= code;
             return r;
@@ -1967,11 +1968,11 @@ namespace DrameNo
             OnClientList += code;
             if (maxClients == 0)
                 maxClients = statsNumClients;
-            for (int i = 0; i < numClientsInStats; i += 76)
+            for (int i = 0; i < numClientsInStats; i += 75)
             {
                 DoClientList(i, 75);
                 lock (this)
-                    Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                    Monitor.Wait(this, inlineFunctionTimeout);
                 if (resultObj == null)
                     break;
                 for (int j = 0; (j < maxClients) && (j < ((EFTSRVMsgStatsClientList)resultObj).Clients.Count); j++)
@@ -1988,7 +1989,7 @@ namespace DrameNo
             OnLineProperties += code;
             DoLineProperties(lineName);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsLineProperties)resultObj;
             OnLineProperties -= code;
             return r;
@@ -2001,7 +2002,7 @@ namespace DrameNo
             OnLinkProperties += code;
             DoLinkProperties(linkName);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsLinkProperties)resultObj;
             OnLinkProperties -= code;
             return r;
@@ -2014,7 +2015,7 @@ namespace DrameNo
             OnExceptionCount += code;
             DoExceptionCount();
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgExceptionCount)resultObj;
             OnExceptionCount -= code;
             return r;
@@ -2027,7 +2028,7 @@ namespace DrameNo
             OnExceptionList += code;
             DoExceptionList();
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgExceptionList)resultObj;
             OnExceptionList -= code;
             return r;
@@ -2048,7 +2049,7 @@ namespace DrameNo
             OnRemoteRegistry += code;
             DoRemoteRegistryWrite(regRoot, regPath, regKey, regType, regData);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgRemoteRegistry)resultObj;
             OnRemoteRegistry -= code;
             return r;
@@ -2066,7 +2067,7 @@ namespace DrameNo
             OnRemoteRegistry += code;
             DoRemoteRegistryRead(regRoot, regPath, regKey, regType);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgRemoteRegistry)resultObj;
             OnRemoteRegistry -= code;
             return r;
@@ -2079,7 +2080,7 @@ namespace DrameNo
             OnRemoteRegistryReload += code;
             DoRemoteRegistryReload();
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgRemoteRegistryReload)resultObj;
             OnRemoteRegistryReload -= code;
             return r;
@@ -2092,7 +2093,7 @@ namespace DrameNo
             OnConfigServerPage += code;
             DoConfigServerPage(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsConfigServerPage)resultObj;
             OnConfigServerPage -= code;
             return r;
@@ -2105,7 +2106,7 @@ namespace DrameNo
             OnResetStatistics += code;
             DoResetStatistics(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsResetStatistics)resultObj;
             OnResetStatistics -= code;
             return r;
@@ -2118,7 +2119,7 @@ namespace DrameNo
             OnInsertRoute += code;
             DoInsertRoute(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsInsertRoute)resultObj;
             OnInsertRoute -= code;
             return r;
@@ -2131,7 +2132,7 @@ namespace DrameNo
             OnDeleteRoute += code;
             DoDeleteRoute(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsDeleteRoute)resultObj;
             OnDeleteRoute -= code;
             return r;
@@ -2144,7 +2145,7 @@ namespace DrameNo
             OnInsertLink += code;
             DoInsertLink(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsInsertLink)resultObj;
             OnInsertLink -= code;
             return r;
@@ -2157,7 +2158,7 @@ namespace DrameNo
             OnDeleteLink += code;
             DoDeleteLink(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsDeleteLink)resultObj;
             OnDeleteLink -= code;
             return r;
@@ -2170,7 +2171,7 @@ namespace DrameNo
             OnInsertLine += code;
             DoInsertLine(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsInsertLine)resultObj;
             OnInsertLine -= code;
             return r;
@@ -2183,7 +2184,7 @@ namespace DrameNo
             OnDeleteLine += code;
             DoDeleteLine(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsDeleteLine)resultObj;
             OnDeleteLine -= code;
             return r;
@@ -2196,7 +2197,7 @@ namespace DrameNo
             OnStartStopLine += code;
             DoStartStopLine(lineName, startOrStopLine);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsStartStopLine)resultObj;
             OnStartStopLine -= code;
             return r;
@@ -2209,7 +2210,7 @@ namespace DrameNo
             OnSetupTrace += code;
             DoSetupTrace(req);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsSetupTrace)resultObj;
             OnSetupTrace -= code;
             return r;
@@ -2222,7 +2223,7 @@ namespace DrameNo
             OnHostIDListForIPLine += code;
             DoHostIDListForIPLine(lineName);
             lock (this)
-                Monitor.Wait(this, DEFAULT_RESPONSE_TIMEOUT_MSECS);
+                Monitor.Wait(this, inlineFunctionTimeout);
             r = (EFTSRVMsgStatsHostIDListForIPLine)resultObj;
             OnHostIDListForIPLine -= code;
             return r;

@@ -104,6 +104,7 @@ namespace DrameNo
             // Create the state object.
             StateObject state = new StateObject();
             state.workSocket = handler;
+            state.remoteEndPoint = handler.RemoteEndPoint;
             handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(SocketHandler.ReadCallback), state);
             // The next accept is started only after this connection is set up. An exception above
             // means this listener stops accepting.
@@ -144,14 +145,14 @@ namespace DrameNo
             {
                 stream.Write(state.buffer, 0, bytesRead);
                 stream.Position = 0;
-                SocketHandler.thisThread.FireOnDataAvailableEvent(handler.RemoteEndPoint, stream, state.workSocket);
+                SocketHandler.thisThread.FireOnDataAvailableEvent(state.remoteEndPoint, stream, state.workSocket);
                 // The receive is restarted only after the data handler returns, so reads on one
                 // connection are handled one at a time.
                 handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0, new AsyncCallback(SocketHandler.ReadCallback), state);
             }
             else if (bytesRead == 0)
             {
-                SocketHandler.thisThread.FireOnDisconnectedEvent(handler.RemoteEndPoint, state.workSocket);
+                SocketHandler.thisThread.FireOnDisconnectedEvent(state.remoteEndPoint, state.workSocket);
             }
         }
 
@@ -340,6 +341,9 @@ namespace DrameNo
     {
         /// <summary>Client  socket.</summary>
         public Socket workSocket = null;
+
+        /// <summary>Remote endpoint taken when the connection was accepted.</summary>
+        public EndPoint remoteEndPoint = null;
 
         /// <summary>Size of receive buffer. 1KB</summary>
         public const int BufferSize = 1024;

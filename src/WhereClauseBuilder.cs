@@ -251,25 +251,25 @@ namespace DrameNo
 		public CriteriaSegment NewWhereClause_SettlementDate( string settlementDate, CriteriaOperator theOperator )
 		{
             CriteriaSegment cs = new CriteriaSegment("TblTransaction.SettlementDate", CriteriaType.Date);
-			cs.AddCriteria( DateTime.Parse(settlementDate).ToString("yyMMdd hh:mm:ss"), theOperator );
+			cs.AddCriteria( DateTime.Parse(settlementDate).ToString("yyMMdd HH:mm:ss"), theOperator );
 			segments.Add(cs);
 			return cs;
 		}
 		public CriteriaSegment NewWhereClause_BankDate( string bankDate, CriteriaOperator theOperator )
 		{
 			CriteriaSegment cs = new CriteriaSegment( "TblTransaction.BankDateTime", CriteriaType.Date );
-			cs.AddCriteria( DateTime.Parse(bankDate).ToString("yyMMdd hh:mm:ss"), theOperator );
+			cs.AddCriteria( DateTime.Parse(bankDate).ToString("yyMMdd HH:mm:ss"), theOperator );
 			this.segments.Add(cs);
 			return cs;
 		}
 		public void NewWhereClause_ClientDate_Range( string clientDateLow, string clientDateHigh )
 		{
 			CriteriaSegment csLow = new CriteriaSegment( "TblTransaction.ClientDateTime", CriteriaType.Date );
-			csLow.AddCriteria( DateTime.Parse(clientDateLow).ToString("yyMMdd hh:mm:ss"), CriteriaOperator.GreaterThan );
+			csLow.AddCriteria( DateTime.Parse(clientDateLow).ToString("yyMMdd HH:mm:ss"), CriteriaOperator.GreaterThan );
 			segments.Add(csLow);
 
 			CriteriaSegment csHigh = new CriteriaSegment( "TblTransaction.ClientDateTime", CriteriaType.Date );
-			csHigh.AddCriteria( DateTime.Parse(clientDateHigh).AddDays(1).ToString("yyMMdd hh:mm:ss"), CriteriaOperator.LessThan );
+			csHigh.AddCriteria( DateTime.Parse(clientDateHigh).AddDays(1).ToString("yyMMdd HH:mm:ss"), CriteriaOperator.LessThan );
 			segments.Add(csHigh);
 		}
         public void NewWhereClause_SettlementDate_Range(string settlementDateLow, string settlementDateHigh)
@@ -286,11 +286,11 @@ namespace DrameNo
 		public void NewWhereClause_BankDate_Range( string bankDateLow, string bankDateHigh )
 		{
 			CriteriaSegment csLow = new CriteriaSegment( "TblTransaction.BankDateTime", CriteriaType.Date );
-			csLow.AddCriteria( DateTime.Parse(bankDateLow).ToString("yyMMdd hh:mm:ss"), CriteriaOperator.GreaterThan );
+			csLow.AddCriteria( DateTime.Parse(bankDateLow).ToString("yyMMdd HH:mm:ss"), CriteriaOperator.GreaterThan );
 			segments.Add(csLow);
 
 			CriteriaSegment csHigh = new CriteriaSegment( "TblTransaction.BankDateTime", CriteriaType.Date );
-			csHigh.AddCriteria( DateTime.Parse(bankDateHigh).AddDays(1).ToString("yyMMdd hh:mm:ss"), CriteriaOperator.LessThan );
+			csHigh.AddCriteria( DateTime.Parse(bankDateHigh).AddDays(1).ToString("yyMMdd HH:mm:ss"), CriteriaOperator.LessThan );
 			segments.Add(csHigh);
 		}
 		public CriteriaSegment NewWhereClause_AccountType( string accountType, CriteriaOperator theOperator )
@@ -424,7 +424,7 @@ namespace DrameNo
 
 			// get start date
 			int s = whereClause.IndexOf("CONVERT(DATETIME, '") + 19;
-			int e = whereClause.IndexOf("', 3)", s);
+			int e = (s < 19) ? -1 : whereClause.IndexOf("', 3)", s);
 
 			if(s < 19 || s > e)
 			{
@@ -448,8 +448,8 @@ namespace DrameNo
 			{
 				DateTime[] dateRange = new DateTime[2];
 				IFormatProvider format = new DateTimeFormatInfo();
-				dateRange.SetValue(DateTime.ParseExact(dateStart,"yyMMdd hh:mm:ss",format), 0);
-				dateRange.SetValue(DateTime.ParseExact(dateEnd,"yyMMdd hh:mm:ss",format), 1);
+				dateRange.SetValue(DateTime.ParseExact(dateStart,"yyMMdd HH:mm:ss",format), 0);
+				dateRange.SetValue(DateTime.ParseExact(dateEnd,"yyMMdd HH:mm:ss",format), 1);
 				return dateRange;
 			} 
 			else
@@ -470,9 +470,9 @@ namespace DrameNo
 				{
                     dateString = cs.CriteriaList[0].ToString();
                     s = dateString.IndexOf("CONVERT(DATETIME, '") + 19;
-                    e = dateString.IndexOf("', 3)", s);
+                    e = (s < 19) ? -1 : dateString.IndexOf("', 3)", s);
 
-                    if (s == -1 || s > e)
+                    if (s < 19 || s > e)
                     {
                         return null;
                     }
@@ -492,8 +492,8 @@ namespace DrameNo
 			{
 				DateTime[] dateRange = new DateTime[2];
 				IFormatProvider format = new DateTimeFormatInfo();
-				dateRange.SetValue(DateTime.ParseExact(dateEnd,"yyMMdd hh:mm:ss",format), 0);
-				dateRange.SetValue(DateTime.ParseExact(dateStart,"yyMMdd hh:mm:ss",format), 1);
+				dateRange.SetValue(DateTime.ParseExact(dateEnd,"yyMMdd HH:mm:ss",format), 0);
+				dateRange.SetValue(DateTime.ParseExact(dateStart,"yyMMdd HH:mm:ss",format), 1);
 				return dateRange;
 			} 
 			return null;			

@@ -50,6 +50,7 @@ namespace DrameNo.Tests
             msg.Track2Data = new MessageData("4564123412341234=2805101123456789");
             msg.CATID = "TERM0001";
             msg.CAID = "MERCHANT0000001";
+            msg.TransactionCurrencyCode = 36;
             msg.AdditionalPrivateData = new MessageData("private data");
             return msg;
         }
@@ -82,6 +83,7 @@ namespace DrameNo.Tests
             Assert.Equal(Packed("4564123412341234=2805101123456789").ToByteArray(), parsed.Track2Data.ToByteArray());
             Assert.Equal("TERM0001", parsed.CATID);
             Assert.Equal("MERCHANT0000001", parsed.CAID);
+            Assert.Equal(36, parsed.TransactionCurrencyCode);
             Assert.Equal("private data", parsed.AdditionalPrivateData.ToString());
             Assert.False(parsed.BitTest(1));
             Assert.True(parsed.BitTest(2) && parsed.BitTest(48) && !parsed.BitTest(64));

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -84,6 +85,31 @@ namespace DrameNo.Tests
         }
 
         [Fact]
+        public void EachConnectOpensOneConnectionWithoutStalling()
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            for (int i = 1; i <= 5; i++)
+            {
+                Connect();
+                Assert.Equal(i, stub.Accepted);
+                link.Disconnect();
+            }
+            Assert.True(watch.ElapsedMilliseconds < 5000, watch.ElapsedMilliseconds + " ms");
+        }
+
+        [Fact]
+        public void AnUnansweredInlineCallGivesUpAfterTheInlineFunctionTimeout()
+        {
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            link.InlineFunctionTimeout = 500;
+            Stopwatch watch = Stopwatch.StartNew();
+            Assert.Null(link.ConnectInline("127.0.0.1", ((IPEndPoint)silent.LocalEndpoint).Port));
+            Assert.True(watch.ElapsedMilliseconds < 5000, watch.ElapsedMilliseconds + " ms");
+            silent.Stop();
+        }
+
+        [Fact]
         public void StatisticsAreExtendedFromVersion4_2_5_35()
         {
             Connect();
@@ -165,6 +191,29 @@ namespace DrameNo.Tests
             Assert.Equal(79, clients[1].ClientRXCount);
             EFTSRVMsgStatsClientList page = Await<EFTSRVMsgStatsClientList>(h => link.OnClientList += (s, m) => h(m), () => link.DoClientList(1, 75));
             Assert.Equal("POS00001", page.Clients.Single().ClientID);
+        }
+
+        [Fact]
+        public void ClientsAreFetchedAPageAtATimeWithNoneMissed()
+        {
+            string[] added = Enumerable.Range(2, 158).Select(i => "POS" + i.ToString("D5")).ToArray();
+            string seed = Path.GetTempFileName();
+            File.WriteAllLines(seed, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seeds", "serverA.txt"))
+                .Concat(added.Select(id => "client|" + id + "|CONNECTED|LocalNode|1|1")));
+            int manyPort = FreePort();
+            EftSrvStub many = StartStub(seed, IPAddress.Loopback, manyPort);
+            try
+            {
+                link.ConnectInline("127.0.0.1", manyPort);
+                int numClients = link.DoStatsRequestInline().Stats.NumOfClients;
+                Assert.Equal(160, numClients);
+                Assert.Equal(new[] { "SRVB0001", "POS00001" }.Concat(added), link.DoClientListInline(numClients).Clients.Select(c => c.ClientID));
+            }
+            finally
+            {
+                many.Stop();
+                File.Delete(seed);
+            }
         }
 
         [Fact]

@@ -47,10 +47,9 @@ namespace DrameNo.Tests
             new Thread(handler.Run) { IsBackground = true }.Start();
         }
 
-        [Fact]
-        public void AcceptsReceivesRepliesThroughTheQueueAndReportsTheDisconnect()
+        // Connects a client, sends "hi" and checks the queued reply.
+        TcpClient Exchange()
         {
-            Start(buffer => new MessageData("re:" + new StreamReader(buffer).ReadToEnd()));
             TcpClient client = new TcpClient("127.0.0.1", port);
             NetworkStream stream = client.GetStream();
             stream.Write(new byte[] { 0x68, 0x69 }, 0, 2);
@@ -62,12 +61,34 @@ namespace DrameNo.Tests
             Assert.Null(failure);
             Assert.Equal("re:hi", DirectEncoding.DIRECT.GetString(reply));
             Assert.Equal(client.Client.LocalEndPoint, accepted);
+            return client;
+        }
+
+        [Fact]
+        public void AcceptsReceivesRepliesThroughTheQueueAndReportsTheDisconnect()
+        {
+            Start(buffer => new MessageData("re:" + new StreamReader(buffer).ReadToEnd()));
+            TcpClient client = Exchange();
 
             client.Close();
             Assert.True(disconnected.WaitOne(5000));
             Assert.Equal(accepted, closed);
             Exception err = Assert.Throws<Exception>(() => handler.Enqueue(new MessageData("late"), closed));
             Assert.Equal("No socket found to send with.", err.Message);
+        }
+
+        // Were the reset's endpoint read again from the closed socket, the handler would throw on
+        // a pool thread and end the test run.
+        [Fact]
+        public void AClientThatResetsIsReportedAsDisconnectedAndOthersAreStillServed()
+        {
+            Start(buffer => new MessageData("re:" + new StreamReader(buffer).ReadToEnd()));
+            TcpClient client = Exchange();
+            client.Client.LingerState = new LingerOption(true, 0);
+            client.Client.Close();
+            Assert.True(disconnected.WaitOne(5000));
+            Assert.Equal(accepted, closed);
+            Exchange().Close();
         }
 
         [Fact]

@@ -63,13 +63,13 @@ namespace DrameNo.Tests
             where.NewWhereClause_TxnID("T1", Op.EqualTo);
             where.NewWhereClause_Completed(true);
             where.NewWhereClause_TxnSuccess(false);
-            where.NewWhereClause_SettlementDate("2026-12-13 09:30:00", Op.EqualTo);
-            where.NewWhereClause_BankDate("2026-12-13 09:30:00", Op.GreaterThan);
+            where.NewWhereClause_SettlementDate("2026-12-13 00:30:00", Op.EqualTo);
+            where.NewWhereClause_BankDate("2026-12-13 15:45:10", Op.GreaterThan);
             Assert.Equal("WHERE ([File].Type = 'CSV') AND (TblTransaction.AccountType = 'CHQ') AND (TblTransaction.TxnType = 'P')"
                 + " AND (TblTransaction.JnlType = 'J') AND (TblTransaction.JnlType = 'G') AND (TblTransaction.ResponseCode = '00')"
                 + " AND (TblTransaction.TransactionID_PK = 'T1') AND (TblTransaction.Completed = 1) AND (TblTransaction.Success = 0)"
-                + " AND (TblTransaction.SettlementDate = CONVERT(DATETIME, '261213 09:30:00', 3))"
-                + " AND (TblTransaction.BankDateTime > CONVERT(DATETIME, '261213 09:30:00', 3))", where.ToString());
+                + " AND (TblTransaction.SettlementDate = CONVERT(DATETIME, '261213 00:30:00', 3))"
+                + " AND (TblTransaction.BankDateTime > CONVERT(DATETIME, '261213 15:45:10', 3))", where.ToString());
         }
 
         [Fact]
@@ -89,20 +89,24 @@ namespace DrameNo.Tests
         public void DateRangesAreReadBackFromTheClauseAndFromTheSegments()
         {
             WhereClauseBuilder where = new WhereClauseBuilder();
-            where.NewWhereClause_BankDate_Range("2026-12-01 09:00:00", "2026-12-05 09:00:00");
-            Assert.Equal("WHERE (TblTransaction.BankDateTime > CONVERT(DATETIME, '261201 09:00:00', 3))"
-                + " AND (TblTransaction.BankDateTime < CONVERT(DATETIME, '261206 09:00:00', 3))", where.ToString());
+            where.NewWhereClause_BankDate_Range("2026-12-01 15:00:00", "2026-12-05 15:00:00");
+            Assert.Equal("WHERE (TblTransaction.BankDateTime > CONVERT(DATETIME, '261201 15:00:00', 3))"
+                + " AND (TblTransaction.BankDateTime < CONVERT(DATETIME, '261206 15:00:00', 3))", where.ToString());
             DateTime[] fromText = WhereClauseBuilder.GetDateRange(where.ToString());
-            Assert.Equal(new[] { new DateTime(2026, 12, 1, 9, 0, 0), new DateTime(2026, 12, 6, 9, 0, 0) }, fromText);
+            Assert.Equal(new[] { new DateTime(2026, 12, 1, 15, 0, 0), new DateTime(2026, 12, 6, 15, 0, 0) }, fromText);
             Assert.Equal(fromText, where.GetDateRange());
+            where.NewWhereClause("PostedAt", Type.Date, null, Op.IsNull);
+            Assert.Null(where.GetDateRange());
+            Assert.Null(WhereClauseBuilder.GetDateRange(new WhereClauseBuilder().ToString()));
             Assert.Null(WhereClauseBuilder.GetDateRange("WHERE (TblTransaction.BankDateTime > CONVERT(DATETIME, '261201 09:00:00', 3))"));
 
             where.Clear();
             where.NewWhereClause_SettlementDate_Range("2026-12-01", "2026-12-02");
             Assert.Contains("(TblTransaction.SettlementDate >= CONVERT(DATETIME, '261201 00:00:00', 3)) AND (TblTransaction.SettlementDate < CONVERT(DATETIME, '261203 00:00:00', 3))", where.ToString());
             where.Clear();
-            where.NewWhereClause_ClientDate_Range("2026-12-01 08:00:00", "2026-12-02 08:00:00");
-            Assert.Equal(new[] { new DateTime(2026, 12, 1, 8, 0, 0), new DateTime(2026, 12, 3, 8, 0, 0) }, where.GetDateRange());
+            where.NewWhereClause_ClientDate_Range("2026-12-01", "2026-12-02");
+            Assert.Contains("(TblTransaction.ClientDateTime > CONVERT(DATETIME, '261201 00:00:00', 3)) AND (TblTransaction.ClientDateTime < CONVERT(DATETIME, '261203 00:00:00', 3))", where.ToString());
+            Assert.Equal(new[] { new DateTime(2026, 12, 1), new DateTime(2026, 12, 3) }, where.GetDateRange());
             where.Clear();
             where.NewWhereClause_StoreID("1", Op.EqualTo);
             Assert.Null(where.GetDateRange());

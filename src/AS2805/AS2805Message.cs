@@ -100,7 +100,7 @@ namespace DrameNo.AS2805
 			AddField(new AS2805Field(45, "LLVAR", AS2805Field.FieldAttributeType.AlphaNumeric, 0));
 			AddField(new AS2805Field(47, "LLLVAR", AS2805Field.FieldAttributeType.AlphaNumeric, 0));
 			AddField(new AS2805Field(48, "LLLVAR", AS2805Field.FieldAttributeType.AlphaNumeric, 0));
-			AddField(new AS2805Field(49, "", AS2805Field.FieldAttributeType.AlphaNumeric, 3));
+			AddField(new AS2805Field(49, "", AS2805Field.FieldAttributeType.Numeric, 3));
 			AddField(new AS2805Field(50, "", AS2805Field.FieldAttributeType.AlphaNumeric, 3));
 			AddField(new AS2805Field(52, "", AS2805Field.FieldAttributeType.Bits, 64));
 			AddField(new AS2805Field(53, "", AS2805Field.FieldAttributeType.Numeric, 16));

@@ -288,16 +288,15 @@ namespace DrameNo.Sockets
                     thread.Name = "SocketThread: " + remoteEP.ToString() + " - " + DateTime.Now.ToString("HH:mm:ss");
                 }
 
-                // Start the socket receive thread.
-                if (!thread.IsAlive)
-                    thread.Start();
-
                 // Set the socket in the socket receive thread.
                 if (connected)
                     socketThread.AttachSocket(Socket);
+
+                // Start the socket receive thread.
+                if (!thread.IsAlive)
+                    thread.Start();
             }
 
-            // A socket attached after the thread starts is picked up by its loop.
             return connected;
         }
 

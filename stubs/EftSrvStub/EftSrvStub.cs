@@ -65,6 +65,8 @@ namespace DrameNo.Stubs
         public bool SplitReplies;
         /// <summary>How many hello replies the clients have sent.</summary>
         public int HelloReplies;
+        /// <summary>How many connections have been accepted.</summary>
+        public int Accepted { get { lock (connections) return connections.Count; } }
 
         public EftSrvStub(string seedFile)
         {
