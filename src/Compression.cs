@@ -33,10 +33,14 @@ namespace DrameNo
 			GZipStream gz = new GZipStream(inStream, CompressionMode.Decompress);
 
 			byte[] temp = new byte[length];
-			gz.Read(temp, 0, length);
+			// One Read may return fewer bytes than asked for, so it is repeated until the buffer
+			// is full or the data ends.
+			int read = 0, count;
+			while (read < length && (count = gz.Read(temp, read, length - read)) > 0)
+				read += count;
 			gz.Close();
 
-			return new MessageData(temp, 0, temp.Length);
+			return new MessageData(temp, 0, read);
 		}
 	}
 }

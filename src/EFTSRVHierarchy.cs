@@ -6,6 +6,10 @@ namespace DrameNo
 	/// </summary>
 	public class EFTSRVHierarchy
 	{
+        // Addresses from the top server down to the one being walked, so a server that lists
+        // one above it among its clients is not walked again.
+        private System.Collections.Generic.List<string> path = new System.Collections.Generic.List<string>();
+
         public EFTSRV BuildEFTSRVHierarchy(string ipAddress, int port)
         {
             return BuildEFTSRVHierarchy(ipAddress, port, true, true, true, true, true, true, true);
@@ -21,16 +25,18 @@ namespace DrameNo
             // however deep the tree goes.
             link.Disconnect();
 
+            path.Add(ipAddress);
             for (int i = 0; i < eftsrv.Clients.Count; i++)
             {
                 EFTSRVClient eftClient = eftsrv.Clients[i];
 
-                // If parent is the client itself or localnode continue
-                if (eftClient.ClientAddress == ipAddress || eftClient.ClientAddress == "LocalNode")
+                // If the client is this server, one above it or localnode continue
+                if (path.Contains(eftClient.ClientAddress) || eftClient.ClientAddress == "LocalNode")
                     continue;
 
                 eftsrv.Children.Add(BuildEFTSRVHierarchy(eftClient.ClientAddress, port, includeStats, includeRouteList, includeLinkList, includeLineList, includeLinkProperties, includeLineProperties, includeExtraProperties));
             }
+            path.Remove(ipAddress);
 
             return eftsrv;
         }

@@ -149,6 +149,12 @@ namespace DrameNo
             return this.LineName.Trim() == ((EFTSRVLine)obj).LineName.Trim();
         }
 
+        // Equal lines hash alike, from the trimmed name that Equals compares.
+        public override int GetHashCode()
+        {
+            return this.LineName.Trim().GetHashCode();
+        }
+
         /// <summary>
         /// Returns true when every configurable setting matches. It compares strings by exact
         /// value, with no trimming, and is case-sensitive.

@@ -128,7 +128,7 @@ namespace DrameNo
         protected double StrToDoubleDef(string s, double defaultValue)
         {
             double result = 0;
-            if (!double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.CurrentInfo, out result))
+            if (!double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo, out result))
                 result = defaultValue;
             return result;
         }

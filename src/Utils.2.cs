@@ -24,7 +24,7 @@ namespace DrameNo
 		public static long BcdToBin( byte [] buf, int start, int length )
 		{
 			long	result = 0;
-			int		multiplier = 1;
+			long	multiplier = 1;
 
 			for ( int i = start + length - 1; i >= start; i-- )
 			{
@@ -47,7 +47,8 @@ namespace DrameNo
 				result += ((buf[i] & 0xF0) >> 4).ToString();
 				result += ((buf[i] & 0x0F)).ToString();
 			}
-			return result;
+			// An odd digit count leaves the pad nibble of the last byte out.
+			return result.Substring(0, bcdDigits);
 		}
 
 		// Assumes caller allocates enough message space
@@ -55,7 +56,7 @@ namespace DrameNo
 		{
 			int	reallength = (bcd_digits / 2) + (bcd_digits % 2);
 			int	i = offset + (reallength - 1);
-			int multiplier = 1;
+			long multiplier = 1;
 
 			for ( int index = 0; index < bcd_digits; index++ )
 			{
@@ -173,8 +174,8 @@ namespace DrameNo
 		}
 
         /// <summary>
-        /// Bytes below 0x20 and 0x7F to 0x9F are written as a backslash and two hex digits; others
-        /// are copied as characters.
+        /// Bytes below 0x20 and 0x7F to 0x9F are written as a backslash and two hex digits, and a
+        /// backslash is doubled; others are copied as characters.
         /// </summary>
         public static string Encode(byte[] content, int length)
         {
@@ -191,7 +192,7 @@ namespace DrameNo
                     }
                     else
                     {
-                        sb.Append((Char)currByte);
+                        sb.Append(currByte == '\\' ? "\\\\" : ((Char)currByte).ToString());
                     }
                 }
             }
@@ -211,7 +212,7 @@ namespace DrameNo
 
 		/// <summary>
 		/// Reverses Encode: a backslash followed by two hex digits becomes one byte, and a doubled
-		/// backslash falls through to be copied as text.
+		/// backslash becomes one backslash.
 		/// </summary>
 		public static MessageData Decode( string message )
 		{
@@ -227,6 +228,8 @@ namespace DrameNo
 				else
 				{
 					result.Append(""+message[i]);
+					if (message[i] == '\\')
+						i++;
 				}
 			}
 			return result;
@@ -253,7 +256,7 @@ namespace DrameNo
 
 		/// <summary>
 		/// Converts a stream of bytes into its hex representation
-		/// Control characters are escaped as \xx
+		/// Control characters are escaped as \xx, and a backslash is doubled
 		/// </summary>
 		public static string Encode(Stream content)
 		{
@@ -270,7 +273,7 @@ namespace DrameNo
 					}
 					else
 					{
-						sb.Append((Char)currByte);
+						sb.Append(currByte == '\\' ? "\\\\" : ((Char)currByte).ToString());
 					}
 				}
 			} while (currByte != -1);

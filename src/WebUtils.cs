@@ -99,7 +99,7 @@ namespace DrameNo
 		public static void MessageBox( string message, Page thePage )
 		{
 			string script = "";
-			script += "<SCRIPT LANGUAGE='JScript'>window.alert( \""+message+"\");</SCRIPT>";
+			script += "<SCRIPT LANGUAGE='JScript'>window.alert( \""+System.Web.HttpUtility.JavaScriptStringEncode(message)+"\");</SCRIPT>";
 			thePage.Response.Write(script);	
 		}
 

@@ -106,6 +106,60 @@ namespace DrameNo.Tests
             msg = Request();
             msg.MAC = new MessageData(8);
             Assert.Equal(new byte[8], Parse(msg.Build()).MAC.ToByteArray());
+
+            // Without a header the MAC input still starts at the bitmap, after the MTI.
+            msg = Request();
+            msg.Header = null;
+            msg.MAC = new MessageData(8);
+            msg.Encryption = new SummingEncryption();
+            built = msg.Build();
+            AS2805Message bare = new AS2805Message();
+            Assert.True(bare.Parse(built));
+            Assert.Equal(new SummingEncryption().GenerateMAC(built.ToByteArray(2, built.Length - 10)), bare.MAC.ToByteArray());
+        }
+
+        [Fact]
+        public void AParsedMessageIsRebuiltAsItCameAndAReusedOneHoldsNothingOfTheLastMessage()
+        {
+            AS2805Message msg = Request();
+            msg.MAC = new MessageData(8);
+            msg.Encryption = new SummingEncryption();
+            MessageData primary = msg.Build();
+            msg = Request();
+            msg.NMIC = 301;
+            msg.MAC = new MessageData(8);
+            msg.Encryption = new SummingEncryption();
+            MessageData extended = msg.Build();
+
+            foreach (MessageData built in new[] { primary, extended })
+            {
+                AS2805Message parsed = Parse(built);
+                parsed.Encryption = new SummingEncryption();
+                Assert.Equal(built.ToByteArray(), parsed.Build().ToByteArray());
+            }
+
+            AS2805Message reused = Parse(extended);
+            Assert.True(reused.Parse(Request().Build()));
+            Assert.False(reused.BitTest(1) || reused.BitTest(70) || reused.BitTest(64));
+            Assert.True(reused.Fields[70].IsNull && reused.Fields[128].IsNull);
+            Assert.Equal("TERM0001", reused.CATID);
+            Assert.Equal(Request().Build().ToByteArray(), reused.Build().ToByteArray());
+        }
+
+        [Fact]
+        public void ANumericFieldWithAFourDigitLengthIsBuiltAndParsedBack()
+        {
+            AS2805Field field = new AS2805Field(127, "LLLLVAR", AS2805Field.FieldAttributeType.Numeric, 0);
+            field.Data = Packed("12345");
+            MessageData wire = new MessageData(8);
+            field.Build(wire);
+            Assert.Equal(new byte[] { 0x00, 0x05, 0x12, 0x34, 0x5F }, wire.ToByteArray());
+
+            AS2805Field read = new AS2805Field(127, "LLLLVAR", AS2805Field.FieldAttributeType.Numeric, 0);
+            int pos = 0;
+            read.Parse(wire, ref pos);
+            Assert.Equal(5, pos);
+            Assert.Equal(new byte[] { 0x12, 0x34, 0x5F }, ((MessageData)read).ToByteArray());
         }
 
         [Fact]
@@ -176,6 +230,15 @@ namespace DrameNo.Tests
             Assert.Equal(raw.Length - 2, incoming.Process(new MemoryStream(raw.ToByteArray())));
             Assert.Equal(42, ((AS2805Message)incoming.Payload).STAN);
 
+            // A payload that arrives in two reads is read on by a second call.
+            byte[] bytes = raw.ToByteArray();
+            SocketMessage split = new SocketMessage { Header = new BCDSocketHeader(), Payload = new AS2805Message { Header = new TPDUHeader() } };
+            Assert.Equal(20, split.Process(new MemoryStream(bytes, 0, 22)));
+            Assert.Equal(raw.Length - 2, split.Process(new MemoryStream(bytes, 22, bytes.Length - 22)));
+            Assert.Equal(42, ((AS2805Message)split.Payload).STAN);
+
+            // A header that carries no length leaves no payload to parse.
+            Assert.Equal(-1, new SocketMessage { Header = new TPDUHeader(), Payload = new AS2805Message() }.Process(new MemoryStream(Request().Build().ToByteArray())));
             Assert.Equal(-1, new SocketMessage { Payload = new AS2805Message() }.Process(new MemoryStream(raw.ToByteArray())));
             SocketMessage shortRead = new SocketMessage { Header = new BCDSocketHeader(), Payload = new AS2805Message() };
             Assert.Equal(-1, shortRead.Process(new MemoryStream(new byte[] { 1 })));

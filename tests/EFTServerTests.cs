@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using DrameNo;
@@ -115,6 +117,18 @@ namespace DrameNo.Tests
             Assert.Equal((byte)'7', reply.Message.RawData[2]);
             Assert.Equal("PCEFTPOS", reply.Message.ToString(7, 8));
             Assert.Null(link.Process(""));
+
+            // A link management reply is stepped over whole, and a lone trailing byte ends the loop.
+            byte[] more = new byte[63 + 47 + 47 + 1];
+            Array.Copy(frames, more, 110);
+            Array.Copy(frames, 63, more, 110, 47);
+            more[63 + 2] = (byte)'5';
+            more[157] = 0x01;
+            System.Threading.Tasks.Task<EFTServerMessage[]> split = System.Threading.Tasks.Task.Run(() => link.Process(Utils.Encode(more, more.Length)));
+            Assert.True(split.Wait(5000));
+            Assert.Equal(new[] { EFTServerMessage.EFTServerMessageType.Connect, EFTServerMessage.EFTServerMessageType.Hello },
+                split.Result.Select(m => m.MessageType).ToArray());
+            Assert.Equal(2, link.HelloReplies.Count);
         }
     }
 }

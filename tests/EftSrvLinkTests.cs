@@ -500,5 +500,30 @@ namespace DrameNo.Tests
                 b.Stop();
             }
         }
+
+        [Fact]
+        public void AServerThatListsItsParentAmongItsClientsIsNotWalkedAgain()
+        {
+            string seed = Path.GetTempFileName();
+            File.WriteAllLines(seed, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seeds", "serverB.txt"))
+                .Concat(new[] { "client|SRVA0001|CONNECTED|127.0.0.1|40|39" }));
+            int port = EftSrvLinkTests.FreePort();
+            EftSrvStub a = EftSrvLinkTests.StartStub("serverA.txt", IPAddress.Parse("127.0.0.1"), port);
+            EftSrvStub b = EftSrvLinkTests.StartStub(seed, IPAddress.Parse("127.0.0.2"), port);
+            try
+            {
+                System.Threading.Tasks.Task<EFTSRV> walk = System.Threading.Tasks.Task.Run(() => new EFTSRVHierarchy().BuildEFTSRVHierarchy("127.0.0.1", port));
+                Assert.True(walk.Wait(20000));
+                EFTSRV child = walk.Result.Children.Single();
+                Assert.Equal("127.0.0.1", child.Clients[1].ClientAddress);
+                Assert.Empty(child.Children);
+            }
+            finally
+            {
+                a.Stop();
+                b.Stop();
+                File.Delete(seed);
+            }
+        }
     }
 }

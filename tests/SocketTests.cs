@@ -6,6 +6,7 @@ using System.Threading;
 using DrameNo;
 using DrameNo.AS2805;
 using DrameNo.Messaging;
+using DrameNo.Sockets;
 using Xunit;
 
 namespace DrameNo.Tests
@@ -175,6 +176,61 @@ namespace DrameNo.Tests
             Assert.True(gotTerminated.WaitOne(5000));
             Assert.Equal("L1", terminated.linkID);
             link.Disconnect();
+        }
+    }
+
+    public class SocketClientTests
+    {
+        [Fact]
+        public void ReceivesInOrderUpToTheBufferAndDisconnectsAfterThePeerResets()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            SocketClient client = new SocketClient();
+            string disconnected = null;
+            client.OnSocketFail += (s, e) => { };
+            client.OnDisconnect += (s, e) => disconnected = e.message;
+            Assert.True(client.Connect("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, false));
+            Socket peer = server.AcceptSocket();
+            server.Stop();
+
+            peer.Send(DirectEncoding.DIRECT.GetBytes("0123456789ABCDEFGHIJ"));
+            Assert.True(client.WaitForData(5000));
+            byte[] buffer = new byte[12];
+            Assert.True(client.Receive(buffer, 1, 10));
+            Assert.Equal("0123456789", DirectEncoding.DIRECT.GetString(buffer, 1, 10));
+            Assert.True(client.Receive(buffer, 1, 10));
+            Assert.Equal("ABCDEFGHIJ", DirectEncoding.DIRECT.GetString(buffer, 1, 10));
+
+            peer.LingerState = new LingerOption(true, 0);
+            peer.Close();
+            Assert.True(client.Socket.Poll(5000000, SelectMode.SelectRead));
+            Assert.True(client.Disconnect());
+            Assert.False(client.Connected);
+            Assert.NotNull(disconnected);
+        }
+
+        // With no fail handler, the failed reconnect throws on the listen thread and ends it.
+        [Fact]
+        public void ConnectsAgainAfterTheListenThreadHasEnded()
+        {
+            TcpListener first = new TcpListener(IPAddress.Loopback, 0), second = new TcpListener(IPAddress.Loopback, 0);
+            first.Start();
+            second.Start();
+            SocketClient client = new SocketClient { KeepConnected = true };
+            ManualResetEvent terminated = new ManualResetEvent(false);
+            client.OnTerminated += (s, e) => terminated.Set();
+            Assert.True(client.Connect("127.0.0.1", ((IPEndPoint)first.LocalEndpoint).Port, true));
+            first.AcceptTcpClient().Close();
+            first.Stop();
+            Assert.True(terminated.WaitOne(5000));
+            Thread.Sleep(1000);
+
+            Assert.True(client.Connect("127.0.0.1", ((IPEndPoint)second.LocalEndpoint).Port, true));
+            TcpClient peer = second.AcceptTcpClient();
+            Assert.True(client.Disconnect());
+            peer.Close();
+            second.Stop();
         }
     }
 }

@@ -29,6 +29,7 @@ namespace DrameNo.Tests
             Utils.AscToBcd("123", asc, 0);
             Assert.Equal(new byte[] { 0x12, 0x3F }, asc.ToByteArray());
             Assert.Equal(3, asc.BCDLength);
+            Assert.Equal("123", Utils.BcdToAsc(asc.RawData, 0, 3));
 
             MessageData fromMessage = new MessageData(8);
             Utils.AscToBcd(new MessageData("4567"), fromMessage, 0);
@@ -52,6 +53,12 @@ namespace DrameNo.Tests
             byte[] buffer = new byte[3];
             Utils.BinToBcd(12345, buffer, 0, 5);
             Assert.Equal(new byte[] { 0x01, 0x23, 0x45 }, buffer);
+
+            // Twelve digits, as an amount field holds, need a 64-bit multiplier both ways.
+            byte[] amount = new byte[6];
+            Utils.BinToBcd(123456789012, amount, 0, 12);
+            Assert.Equal(new byte[] { 0x12, 0x34, 0x56, 0x78, 0x90, 0x12 }, amount);
+            Assert.Equal(123456789012, Utils.BcdToBin(amount, 0, 6));
         }
 
         [Fact]
@@ -75,6 +82,11 @@ namespace DrameNo.Tests
             Assert.Equal("A\\01\\7f\\9f\u00a0Z", encoded);
             Assert.Equal(encoded, new MessageData(bytes, 0, bytes.Length).ToEncodedString());
             Assert.Equal(bytes, Utils.Decode(encoded).ToByteArray());
+
+            // A backslash is doubled, so one followed by hex digits still decodes to itself.
+            byte[] slashes = { 0x5c, 0x30, 0x31, 0x5c };
+            Assert.Equal("\\\\01\\\\", Utils.Encode(slashes, 4));
+            Assert.Equal(slashes, Utils.Decode(Utils.Encode(slashes, 4)).ToByteArray());
         }
 
         [Fact]

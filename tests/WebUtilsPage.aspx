@@ -12,6 +12,7 @@
         WebUtils.CloseWindow(this);
         WebUtils.CloseParentWindow(this);
         WebUtils.MessageBox("Saved", this);
+        WebUtils.MessageBox("Not saved: \"C:\\data\"\nTry again", this);
         WebUtils.SetWindowReturnValue("42", this);
         WebUtils.AddDoPostbackScript("form1", this);
     }

@@ -52,6 +52,7 @@ namespace DrameNo.Tests
             Assert.Contains("window.close();", html);
             Assert.Contains("parent.close();", html);
             Assert.Contains("window.alert( \"Saved\");", html);
+            Assert.Contains("window.alert( \"Not saved: \\\"C:\\\\data\\\"\\nTry again\");", html);
             Assert.Contains("window.returnValue=42;", html);
             Assert.Contains("theform = document.forms[\"form1\"];", html);
             Assert.Contains("name=\"__EVENTTARGET\"", html);

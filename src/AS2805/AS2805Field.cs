@@ -103,6 +103,9 @@ namespace DrameNo.AS2805
 				// Odd digit counts round up to whole bytes, for example 19 digits take 10 bytes.
 				CheckRemaining(message,pos,(int)(fieldLen/2) + (fieldLen%2));
 				data = new MessageData(message,pos,(int)(fieldLen/2) + (fieldLen%2));
+				// The data is kept as packed digits with their count, which Build writes back.
+				data.IsBCD = true;
+				data.BCDLength = fieldLen;
 				pos+=((int)(fieldLen/2) + (fieldLen%2));
 			}
 				// Parse Bits
@@ -123,6 +126,8 @@ namespace DrameNo.AS2805
 				CheckMaxWidth(fieldLen);
 				CheckRemaining(message,pos,(int)(fieldLen/2) + (fieldLen%2));
 				data = new MessageData(message,pos,(int)(fieldLen/2) + (fieldLen%2));
+				data.IsBCD = true;
+				data.BCDLength = fieldLen;
 				pos+=((int)(fieldLen/2) + (fieldLen%2));
 			}				
 			else
@@ -186,7 +191,7 @@ namespace DrameNo.AS2805
 					message.Append(len);
 					message.Append(data);
 				}
-				else if (format == "LLLVAR")
+				else if (format == "LLLVAR" || format == "LLLLVAR")
 				{
 					MessageData len = new MessageData(4);
 					Utils.BinToBcd((long)data.BCDLength,len,0,4);
@@ -208,13 +213,18 @@ namespace DrameNo.AS2805
 				// Build length
 				MessageData len = new MessageData(4);
 				// The length prefix is the count of ASCII characters before packing, which matches
-				// the digit count that Parse expects.
-				Utils.BinToBcd((long)this.data.Length,len,0,2);
+				// the digit count that Parse expects. Packed data, as Parse keeps it, gives its
+				// digit count and goes out as it is.
+				Utils.BinToBcd((long)(data.IsBCD ? data.BCDLength : this.data.Length),len,0,2);
 				message.Append(len);
 
 				// Build Data
-				d = new MessageData(maxWidth/2 + maxWidth%2);
-				Utils.AscToBcd(data,d,0);
+				d = data;
+				if (!data.IsBCD)
+				{
+					d = new MessageData(maxWidth/2 + maxWidth%2);
+					Utils.AscToBcd(data,d,0);
+				}
 				message.Append(d);
 			}
 			else
@@ -302,7 +312,8 @@ namespace DrameNo.AS2805
 								this.data = (MessageData)value;
 						}
 						else if (this.format == "LLVAR"
-							|| this.format == "LLLVAR")
+							|| this.format == "LLLVAR"
+							|| this.format == "LLLLVAR")
 						{
 							if (rawMaxWidth > 0 && ((MessageData)value).Length > rawMaxWidth)
 							{

@@ -138,8 +138,7 @@ namespace DrameNo.AS2805
 			AddField(new AS2805Field(119, "", AS2805Field.FieldAttributeType.Numeric, 16));
 			AddField(new AS2805Field(120, "LLLVAR", AS2805Field.FieldAttributeType.AlphaNumeric, 0));
 			AddField(new AS2805Field(121, "LLLVAR", AS2805Field.FieldAttributeType.AlphaNumeric, 0));
-			// "LLLLVAR" is parsed with a two-byte length like "LLLVAR"; the numeric build path
-			// does not handle it, so this field has to stay AlphaNumeric.
+			// "LLLLVAR" is parsed and built with a two-byte length like "LLLVAR".
 			AddField(new AS2805Field(127, "LLLLVAR", AS2805Field.FieldAttributeType.AlphaNumeric, 0));			
 			AddField(new AS2805Field(128, "", AS2805Field.FieldAttributeType.Bits, 64));
 		}
@@ -191,8 +190,10 @@ namespace DrameNo.AS2805
 			if (pos + 8 >= msgLength)
 				return false;
 
-			// The eight primary bitmap bytes overwrite the old values; bytes 8 to 15 are only
-			// overwritten when bit 1 is set, so a reused object can keep a stale secondary bitmap.
+			// A reused object starts again from empty fields and a clear bitmap, so nothing of
+			// the last message is kept; bytes 8 to 15 are only read when bit 1 is set.
+			Init();
+			ClearBitMap();
 			bitmap[0] = message.RawData[pos++];
 			bitmap[1] = message.RawData[pos++];
 			bitmap[2] = message.RawData[pos++];
@@ -203,7 +204,8 @@ namespace DrameNo.AS2805
 			bitmap[7] = message.RawData[pos++];
 			
 			// Check if we have an extended bitmap
-			if(this.BitTest(1))
+			extendedBitmap = this.BitTest(1);
+			if(extendedBitmap)
 			{
 				// With ">=" at least one byte must follow the bitmap, so a message that ends right
 				// after it is rejected.
@@ -271,8 +273,9 @@ namespace DrameNo.AS2805
 			foreach(AS2805Field f in fields)
 			{
 				// Only fields that hold data are emitted and flagged. Bits already in the bitmap,
-				// for example from an earlier Parse or Build, are never cleared here.
-				if (f != null && !f.IsNull)
+				// for example from an earlier Parse or Build, are never cleared here. The MAC
+				// field is left to the MAC slot below.
+				if (f != null && !f.IsNull && f.Number != (extendedBitmap ? 128 : 64))
 				{
 					this.BitSet(f.Number);
 					f.Build(message);
@@ -312,10 +315,9 @@ namespace DrameNo.AS2805
 			{
 				int macPos = message.Length;
 
-				// The MAC input skips the first 7 bytes and stops before the last 8. With a 5-byte
-				// TPDU header, 7 is header plus MTI, so the input starts at the bitmap. The MAC is
-				// computed before the real header bytes are written.
-				byte[] macInput = message.ToByteArray(7,macPos-15);
+				// The MAC input starts at the bitmap, after the header and MTI, and stops before the
+				// last 8 bytes. The MAC is computed before the real header bytes are written.
+				byte[] macInput = message.ToByteArray(macStart,macPos-8-macStart);
 				byte[] genMac = new byte[8];
 
 				// Without an encryption object the MAC slot is filled with eight zero bytes.
@@ -666,9 +668,9 @@ namespace DrameNo.AS2805
 		}
 		public MessageData MAC
 		{
-			// The getter reads field 64 even when the MAC was placed in field 128; the setter only
-			// stores a marker that asks Build to generate a MAC.
-			get{return (MessageData)fields[64];}
+			// The getter reads field 128 with the extended bitmap and field 64 without; the setter
+			// only stores a marker that asks Build to generate a MAC.
+			get{return (MessageData)fields[extendedBitmap ? 128 : 64];}
 			set{mac = value;}
 		}
 		public MessageData RawData

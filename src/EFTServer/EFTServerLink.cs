@@ -109,8 +109,7 @@ namespace DrameNo.EFTServer
                     ret.Add(eftServerMessage);
                 }
 
-                // This assumes ParseIndex grows by at least one per message. Zero would keep the
-                // loop on the same offset indefinitely.
+                // ParseIndex grows by at least one per message, as Parse sets it on every path.
                 processed += eftServerMessage.ParseIndex;
                 if (processed >= all.Length)
                     done = true;

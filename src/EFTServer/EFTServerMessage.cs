@@ -224,6 +224,8 @@ namespace DrameNo.EFTServer
 		{
 			if (message.Length < 2)
 			{
+				// A lone trailing byte is used up, so the caller's offset still moves on.
+				parseIndex = message.Length;
 				return false;
 			}
 
@@ -257,6 +259,9 @@ namespace DrameNo.EFTServer
 			{
 			}
 
+			// A frame that is not read field by field is stepped over whole, by the length in its
+			// header.
+			parseIndex = Math.Max((int)MSG_HEADER_LEN, message.RawData[0] + message.RawData[1] * 256);
 			return false;
 		}
 

@@ -55,8 +55,9 @@ namespace DrameNo.Messaging
 		}
 
 		/// <summary>
-		/// Reads a header, then one read of the payload; returns bytes received so far, or -1 on a
-		/// short header, a rejected header or a failed parse.
+		/// Reads a header, then one read of the payload, or after a partial read one more read of
+		/// the rest; returns bytes received so far, or -1 on a short header, a rejected header or
+		/// a failed parse.
 		/// </summary>
 		public virtual int Process(Stream stream)
 		{
@@ -66,13 +67,15 @@ namespace DrameNo.Messaging
 			}
 			byte[] headerBuf = new byte[header.Length];
 
-			int bytesRead = stream.Read(headerBuf, 0, header.Length);
+			// After a partial read the next call goes on with the payload; only a fresh message
+			// starts with its header.
+			int bytesRead = (bufferPos > 0) ? header.Length : stream.Read(headerBuf, 0, header.Length);
 			if(bytesRead != header.Length)
 			{
 				return -1;
 			}
 
-			if(!header.Read(new MessageData(headerBuf, 0, headerBuf.Length)))
+			if(bufferPos == 0 && !header.Read(new MessageData(headerBuf, 0, headerBuf.Length)))
 			{
 				return -1;
 			}
@@ -81,16 +84,17 @@ namespace DrameNo.Messaging
 			if(header is BCDSocketHeader)
 			{
 				messageSize = ((BCDSocketHeader)header).MessageLength;
-				// Only a packed decimal header supplies a payload size; any other header leaves
-				// the size at zero and the message buffer unallocated.
-				rawMessage = new MessageData(messageSize);
 			}
+			// Only a packed decimal header supplies a payload size; any other header leaves
+			// the size at zero, so an empty payload is parsed.
+			if(bufferPos == 0)
+				rawMessage = new MessageData(messageSize);
 
-			byte[] buf = new byte[messageSize];
+			byte[] buf = new byte[messageSize - bufferPos];
 			
-			bytesRead = stream.Read(buf, 0 , messageSize);
+			bytesRead = stream.Read(buf, 0 , buf.Length);
 
-			rawMessage.Append(buf, bufferPos, bytesRead);
+			rawMessage.Append(buf, 0, bytesRead);
 			bufferPos += bytesRead;
 
 			// The payload is parsed only once the full declared size has arrived; a shorter read

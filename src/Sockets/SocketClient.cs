@@ -180,7 +180,8 @@ namespace DrameNo.Sockets
 
         /// <summary>
         /// The stream is closed before the socket is shut down, because the stream wraps this
-        /// socket. The endpoint text is captured first, since RemoteEndPoint is gone after Close.
+        /// socket. The endpoint text comes from the endpoint connected to, since RemoteEndPoint
+        /// is gone after Close or a reset.
         /// </summary>
         private bool DisconnectSocket()
         {
@@ -188,10 +189,18 @@ namespace DrameNo.Sockets
             {
 
                 // shutdown message
-                string s = Socket.RemoteEndPoint.ToString();
+                string s = remoteEP.ToString();
 
                 SocketStream.Close();
-                Socket.Shutdown(SocketShutdown.Both);
+                // A peer that has reset the connection makes Shutdown throw; the socket is
+                // closed all the same.
+                try
+                {
+                    Socket.Shutdown(SocketShutdown.Both);
+                }
+                catch (SocketException)
+                {
+                }
                 Socket.Close();
                 
                 theSocket = null;
@@ -280,10 +289,11 @@ namespace DrameNo.Sockets
                 }
 
                 // Create the socket receive thread.
-                if (thread == null)
+                if (thread == null || !thread.IsAlive)
                 {
-                    // The thread is created once and started only if it is not already running.
-                    // After Disconnect both it and its handler object are recreated.
+                    // The thread is created again once it has ended, and started only if it is
+                    // not already running. After Disconnect both it and its handler object are
+                    // recreated.
                     thread = new Thread(new ThreadStart(socketThread.Run));
                     thread.Name = "SocketThread: " + remoteEP.ToString() + " - " + DateTime.Now.ToString("HH:mm:ss");
                 }
@@ -494,9 +504,11 @@ namespace DrameNo.Sockets
             try
             {
                 totalBytesReceived = 0;
-                while (SocketStream.DataAvailable)
+                // Each read goes on where the last one ended; what does not fit waits for the
+                // next call.
+                while (SocketStream.DataAvailable && totalBytesReceived < length)
                 {
-                    totalBytesReceived += SocketStream.Read(bytes, offset, length);
+                    totalBytesReceived += SocketStream.Read(bytes, offset + totalBytesReceived, length - totalBytesReceived);
                 }
 
                 FireOnReceiveDataEvent("Data received.");
