@@ -170,8 +170,7 @@ namespace DrameNo
 
             if (socket == null)
             {
-                Exception err = new Exception("No socket found to send with.");
-                throw err;
+                throw new Exception("No socket found to send with.");
             }
 
             obj.message = message;

@@ -67,8 +67,7 @@ namespace DrameNo
 				long parsed;
 				if (value == null || !long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed))
 				{
-					Exception ex = new Exception("Illegal integer criteria.");
-					throw ex;
+					throw new Exception("Illegal integer criteria.");
 				}
 				return value;
 			}
@@ -104,8 +103,7 @@ namespace DrameNo
 						criteria.Append(" IS NOT NULL ");
 						break;
 					default:
-						Exception ex = new Exception("Illegal criteria operator.");
-						throw ex;
+						throw new Exception("Illegal criteria operator.");
 				}
 			}
 			public void AddCriteria( string theCriteria, CriteriaOperator theOperator )  // Add a criteria to this segment, and then related segment form where clause.
@@ -131,8 +129,7 @@ namespace DrameNo
                             criteria.Append("CONVERT(DATETIME, '" + EscapeQuotes(theCriteria) + "', " + CheckInteger(dateTimeType) + ")");
 							break;
 						default:
-							Exception ex = new Exception("Illegal criteria type.");
-							throw ex;
+							throw new Exception("Illegal criteria type.");
 					}
 				}
 				criteriaList.Add(criteria.ToString());
@@ -141,8 +138,7 @@ namespace DrameNo
 			{
 				if (criteriaList.Count == 0)
 				{
-					Exception ex = new Exception("No criteria specified.");
-					throw ex;
+					throw new Exception("No criteria specified.");
 				}
 
 				StringBuilder whereClause = new StringBuilder();

@@ -132,8 +132,7 @@ namespace DrameNo.AS2805
 			}				
 			else
 			{
-				Exception e = new Exception("Cannot parse this field type.");
-				throw(e);
+				throw new Exception("Cannot parse this field type.");
 			}
 		}
 		private static void CheckRemaining(MessageData message, int pos, int length)
@@ -229,8 +228,7 @@ namespace DrameNo.AS2805
 			}
 			else
 			{
-				Exception e = new Exception("Cannot build this field type.");
-				throw(e);
+				throw new Exception("Cannot build this field type.");
 			}
 		}
 		//------------
@@ -253,13 +251,11 @@ namespace DrameNo.AS2805
 				{
 					if (attribute != FieldAttributeType.Numeric)
 					{
-						Exception e = new Exception("Field must have attriubute of type Numeric.");
-						throw e;
+						throw new Exception("Field must have attriubute of type Numeric.");
 					}
 					else if (this.maxWidth == 0)
 					{
-						Exception e = new Exception("Field does not support this data type.");
-						throw e;
+						throw new Exception("Field does not support this data type.");
 					}
 					else
 					{
@@ -272,18 +268,15 @@ namespace DrameNo.AS2805
 				{
 					if (attribute != FieldAttributeType.Numeric)
 					{
-						Exception e = new Exception("Field must have attriubute of type Numeric.");
-						throw e;
+						throw new Exception("Field must have attriubute of type Numeric.");
 					}
 					else if (this.format.Length == 0)
 					{
-						Exception e = new Exception("Cannot cast as DateTime. Format is not specified for this field.");
-						throw e;
+						throw new Exception("Cannot cast as DateTime. Format is not specified for this field.");
 					}
 					else if (this.maxWidth == 0)
 					{
-						Exception e = new Exception("Field does not support this data type.");
-						throw e;
+						throw new Exception("Field does not support this data type.");
 					}
 					else
 					{
@@ -305,8 +298,7 @@ namespace DrameNo.AS2805
 							// match exactly, for example 6 bytes for 12 digits.
 							if (((MessageData)value).Length != rawMaxWidth)
 							{
-								Exception e = new Exception("Field data must " + this.maxWidth.ToString() + " in length.");
-								throw e;
+								throw new Exception("Field data must " + this.maxWidth.ToString() + " in length.");
 							}
 							else
 								this.data = (MessageData)value;
@@ -317,8 +309,7 @@ namespace DrameNo.AS2805
 						{
 							if (rawMaxWidth > 0 && ((MessageData)value).Length > rawMaxWidth)
 							{
-								Exception e = new Exception("Field data is too long.");
-								throw e;
+								throw new Exception("Field data is too long.");
 							}
 							else
 								this.data = (MessageData)value;
@@ -331,8 +322,7 @@ namespace DrameNo.AS2805
 						{
 							if (((MessageData)value).Length != maxWidth)
 							{
-								Exception e = new Exception("Field data must " + this.maxWidth.ToString() + " in length.");
-								throw e;
+								throw new Exception("Field data must " + this.maxWidth.ToString() + " in length.");
 							}
 							else
 								this.data = (MessageData)value;
@@ -343,8 +333,7 @@ namespace DrameNo.AS2805
 						{
 							if (maxWidth > 0 && ((MessageData)value).Length > maxWidth)
 							{
-								Exception e = new Exception("Field data is too long.");
-								throw e;
+								throw new Exception("Field data is too long.");
 							}
 							else
 								this.data = (MessageData)value;
@@ -352,16 +341,14 @@ namespace DrameNo.AS2805
 					}
 					else
 					{
-						Exception e = new Exception("Field must have attriubute of type AlphaNumeric, Numeric or TrackX.");
-						throw e;
+						throw new Exception("Field must have attriubute of type AlphaNumeric, Numeric or TrackX.");
 					}
 				}
 				else if (value is string)
 				{
 					if (attribute != FieldAttributeType.AlphaNumeric)
 					{
-						Exception e = new Exception("Field must have attriubute of type AlphaNumeric.");
-						throw e;
+						throw new Exception("Field must have attriubute of type AlphaNumeric.");
 					}
 					else if (this.format == "")
 					{
@@ -375,8 +362,7 @@ namespace DrameNo.AS2805
 					{
 						if (maxWidth > 0 && ((string)value).Length > maxWidth)
 						{
-							Exception e = new Exception("Field data is too long.");
-							throw e;
+							throw new Exception("Field data is too long.");
 						}
 						else
 							this.data = new MessageData((string)value);
@@ -384,8 +370,7 @@ namespace DrameNo.AS2805
 				}
 				else
 				{
-					Exception e = new Exception("Field data is of invalid class type.");
-					throw e;
+					throw new Exception("Field data is of invalid class type.");
 				}				
 			}
 		}
@@ -396,13 +381,11 @@ namespace DrameNo.AS2805
 		{
 			if (field.attribute != FieldAttributeType.Numeric)
 			{
-				Exception e = new Exception("Cannot cast as decimal. Must have attriubute of type Numeric.");
-				throw e;
+				throw new Exception("Cannot cast as decimal. Must have attriubute of type Numeric.");
 			}
 			else if (field.maxWidth == 0)
 			{
-				Exception e = new Exception("Cannot cast as decimal. Field is empty.");
-				throw e;
+				throw new Exception("Cannot cast as decimal. Field is empty.");
 			}
 			else
 				return (decimal)Utils.BcdToBin(field.data.RawData,0,field.maxWidth/2 + field.maxWidth%2);
@@ -414,13 +397,11 @@ namespace DrameNo.AS2805
 		{
 			if (field.attribute != FieldAttributeType.Numeric)
 			{
-				Exception e = new Exception("Cannot cast as int. Must have attriubute of type Numeric.");
-				throw e;
+				throw new Exception("Cannot cast as int. Must have attriubute of type Numeric.");
 			}
 			else if (field.maxWidth == 0)
 			{
-				Exception e = new Exception("Cannot cast as int. Field is empty.");
-				throw e;
+				throw new Exception("Cannot cast as int. Field is empty.");
 			}
 			else
 				return (int)Utils.BcdToBin(field.data.RawData,0,field.maxWidth/2 + field.maxWidth%2);
@@ -432,13 +413,11 @@ namespace DrameNo.AS2805
 		{
 			if (field.attribute != FieldAttributeType.Numeric)
 			{
-				Exception e = new Exception("Cannot cast as long. Must have attriubute of type Numeric.");
-				throw e;
+				throw new Exception("Cannot cast as long. Must have attriubute of type Numeric.");
 			}
 			else if (field.maxWidth == 0)
 			{
-				Exception e = new Exception("Cannot cast as long. Field is empty.");
-				throw e;
+				throw new Exception("Cannot cast as long. Field is empty.");
 			}
 			else
 				return Utils.BcdToBin(field.data.RawData,0,field.maxWidth/2 + field.maxWidth%2);
@@ -450,8 +429,7 @@ namespace DrameNo.AS2805
 		{
 			if (field.attribute != FieldAttributeType.AlphaNumeric)
 			{
-				Exception e = new Exception("Cannot cast as string. Must have attriubute of type AlphaNumeric.");
-				throw e;
+				throw new Exception("Cannot cast as string. Must have attriubute of type AlphaNumeric.");
 			}
 			else
 			{
@@ -465,13 +443,11 @@ namespace DrameNo.AS2805
 		{
 			if (field.format.Length == 0)
 			{
-				Exception e = new Exception("Cannot cast as DateTime. Format is not specified for this field.");
-				throw e;
+				throw new Exception("Cannot cast as DateTime. Format is not specified for this field.");
 			}
 			else if (field.maxWidth == 0)
 			{
-				Exception e = new Exception("Cannot cast as DateTime. Field is empty.");
-				throw e;
+				throw new Exception("Cannot cast as DateTime. Field is empty.");
 			}
 			else if (field.attribute == FieldAttributeType.AlphaNumeric)
 				return DateTime.ParseExact(field.data.ToString().Substring(0,field.maxWidth),
@@ -481,8 +457,7 @@ namespace DrameNo.AS2805
 					field.format,null);
 			else
 			{
-				Exception e = new Exception("Cannot cast as DateTime. Must have attriubute of type AlphaNumeric or Numeric.");
-				throw e;
+				throw new Exception("Cannot cast as DateTime. Must have attriubute of type AlphaNumeric or Numeric.");
 			}
 		}
 		//---------------------------------------------

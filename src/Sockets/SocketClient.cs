@@ -655,8 +655,7 @@ namespace DrameNo.Sockets
             }
             else
             {
-                Exception err = new Exception(theMessage);
-                throw err;
+                throw new Exception(theMessage);
             }
         }
         #endregion

@@ -92,8 +92,7 @@ namespace DrameNo.Sockets
 				OnDataAvailable(this, e);
 			else
 			{
-				Exception ex = new Exception("No OnDataAvailable event handler defined.");
-				throw ex;
+				throw new Exception("No OnDataAvailable event handler defined.");
 			}
 		}
 
@@ -111,8 +110,7 @@ namespace DrameNo.Sockets
 				OnTerminated(this, e);
 			else
 			{
-				Exception ex = new Exception("No OnTerminated event handler defined.");
-				throw ex;
+				throw new Exception("No OnTerminated event handler defined.");
 			}
 		}
 
