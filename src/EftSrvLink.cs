@@ -369,13 +369,13 @@ namespace DrameNo
             int protLen = msgLen + LINK_COMMAND_LEN + STREAM_ID_LEN + HOST_ID_LEN + LICENSE_KEY_LEN;
             string data;
             data = clientID + streamID.PadLeft(STREAM_ID_LEN, ' ') + hostID + licenseKey.PadLeft(LICENSE_KEY_LEN, ' ') + msg;
-            crc = (int)GenCRC(data, protLen);
+            crc = GenCRC(data, protLen);
             int actualMsgLen = data.Length + 6;
             byte[] hdrBytes = new byte[6];
             hdrBytes[0] = (byte)(actualMsgLen % 256);
             hdrBytes[1] = (byte)(actualMsgLen / 256);
             hdrBytes[2] = (byte)msgType;
-            hdrBytes[3] = (byte)32;
+            hdrBytes[3] = 32;
             hdrBytes[4] = (byte)(crc % 256);
             hdrBytes[5] = (byte)(crc / 256);
             data = DirectEncoding.DIRECT.GetString(hdrBytes) + data;
@@ -835,7 +835,7 @@ namespace DrameNo
             resp.LicenseKey = data.Substring(index, LICENSE_KEY_LEN);
             index += LICENSE_KEY_LEN;
             index += 1;
-            resp.Link.LinkSuccess = (int)(data.Substring(index, 1)[0] == (byte)0 ? 0 : 1) == 1;
+            resp.Link.LinkSuccess = data.Substring(index, 1)[0] != 0;
             index += 1;
             resp.Link.LinkName = data.Substring(index, 20).Trim();
             index += 20;
@@ -1027,13 +1027,13 @@ namespace DrameNo
                 {
                     EFTSRVException exception = new EFTSRVException();
                     exception.ExceptionWhen = DateTime.ParseExact(exceptionList[i++], "ddMMyyyyHHmmss", null);
-                    string[] eData = exceptionList[i++].ToString().Split('&');
+                    string[] eData = exceptionList[i++].Split('&');
                     exception.ExceptionName = eData[0];
                     if (eData.Length == 2 && eData[1].IndexOf("CNP ") == 0)
                     {
                         exception.CNPError = int.Parse(eData[1].Substring(4, 4));
                     }
-                    exception.ExceptionType = (ExceptionTypeEnum)StrToIntDef(exceptionList[i++].ToString(), 0);
+                    exception.ExceptionType = (ExceptionTypeEnum)StrToIntDef(exceptionList[i++], 0);
                     resp.Exceptions.Add(exception);
                 }
                 catch (Exception)
@@ -1796,7 +1796,7 @@ namespace DrameNo
                         if (!allOK)
                             break;
                         eftBackup.Lines[i] = ((EFTSRVMsgStatsLineProperties)msg).Line;
-                        if (((int)line.LineType == (int)LineTypeEnum.TCPIP)
+                        if ((line.LineType == LineTypeEnum.TCPIP)
                             && (eftServerVersion != null) 
                             && (eftServerVersion >= new Version("4.2.5.35")))
                         {

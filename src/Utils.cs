@@ -132,7 +132,7 @@ namespace DrameNo
 				if ( x < ascString.Length )
 					val += (byte)(ascString.RawData[x++] - 0x30);
 				else
-					val += (byte)0xF;
+					val += 0xF;
 				msg.Set(val, i++);
 			}
 			msg.IsBCD = true;
@@ -156,7 +156,7 @@ namespace DrameNo
 				if ( x < ascString.Length )
 					val += (byte)((byte)ascString[x++] - 0x30);
 				else
-					val += (byte)0xF;
+					val += 0xF;
 				msg.Set(val, i++);
 			}
 			msg.IsBCD = true;
@@ -446,7 +446,7 @@ namespace DrameNo
 				while ( data < 8 )
 				{
 					if ( ((crc & 1) ^ (cc & 1)) == 1 )
-						crc = (ushort)((crc >> 1) ^ (ushort)0x8408);
+						crc = (ushort)((crc >> 1) ^ 0x8408);
 					else
 						crc = (ushort)(crc >> 1);
 					data++;cc >>= 1;
@@ -454,11 +454,11 @@ namespace DrameNo
 			} while(--len != 0);
 
 			crc = (ushort)~crc;
-			cc = (ushort)crc;
+			cc = crc;
 			// Swaps the two bytes of the inverted value before returning.
 			crc = (ushort)((crc << 8) | ((cc >> 8) & 0xff));
 
-			return (ushort)crc;
+			return crc;
 		}
 
 	}

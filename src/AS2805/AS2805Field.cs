@@ -101,12 +101,12 @@ namespace DrameNo.AS2805
 					CheckMaxWidth(fieldLen);
 				}
 				// Odd digit counts round up to whole bytes, for example 19 digits take 10 bytes.
-				CheckRemaining(message,pos,(int)(fieldLen/2) + (fieldLen%2));
-				data = new MessageData(message,pos,(int)(fieldLen/2) + (fieldLen%2));
+				CheckRemaining(message,pos,fieldLen/2 + (fieldLen%2));
+				data = new MessageData(message,pos,fieldLen/2 + (fieldLen%2));
 				// The data is kept as packed digits with their count, which Build writes back.
 				data.IsBCD = true;
 				data.BCDLength = fieldLen;
-				pos+=((int)(fieldLen/2) + (fieldLen%2));
+				pos+=(fieldLen/2 + (fieldLen%2));
 			}
 				// Parse Bits
 			else if (attribute == FieldAttributeType.Bits)
@@ -124,11 +124,11 @@ namespace DrameNo.AS2805
 				int fieldLen = (int)Utils.BcdToBin(message.RawData,pos,1);
 				pos+=1;
 				CheckMaxWidth(fieldLen);
-				CheckRemaining(message,pos,(int)(fieldLen/2) + (fieldLen%2));
-				data = new MessageData(message,pos,(int)(fieldLen/2) + (fieldLen%2));
+				CheckRemaining(message,pos,fieldLen/2 + (fieldLen%2));
+				data = new MessageData(message,pos,fieldLen/2 + (fieldLen%2));
 				data.IsBCD = true;
 				data.BCDLength = fieldLen;
-				pos+=((int)(fieldLen/2) + (fieldLen%2));
+				pos+=(fieldLen/2 + (fieldLen%2));
 			}				
 			else
 			{
@@ -161,14 +161,14 @@ namespace DrameNo.AS2805
 					MessageData len = new MessageData(4);
 					// For AlphaNumeric fields the prefix counts bytes; two digits give one BCD
 					// byte.
-					Utils.BinToBcd((long)this.data.Length,len,0,2);
+					Utils.BinToBcd(this.data.Length,len,0,2);
 					message.Append(len);
 					message.Append(data);
 				}
 				else if (format == "LLLVAR" || format == "LLLLVAR")
 				{
 					MessageData len = new MessageData(4);
-					Utils.BinToBcd((long)this.data.Length,len,0,4);
+					Utils.BinToBcd(this.data.Length,len,0,4);
 					message.Append(len);
 					message.Append(data);
 				}
@@ -186,14 +186,14 @@ namespace DrameNo.AS2805
 					MessageData len = new MessageData(4);
 					// For Numeric fields the prefix counts digits (BCDLength), not bytes, which
 					// matches how Parse converts it back to bytes.
-					Utils.BinToBcd((long)data.BCDLength,len,0,2);
+					Utils.BinToBcd(data.BCDLength,len,0,2);
 					message.Append(len);
 					message.Append(data);
 				}
 				else if (format == "LLLVAR" || format == "LLLLVAR")
 				{
 					MessageData len = new MessageData(4);
-					Utils.BinToBcd((long)data.BCDLength,len,0,4);
+					Utils.BinToBcd(data.BCDLength,len,0,4);
 					message.Append(len);
 					message.Append(data);
 				}
@@ -214,7 +214,7 @@ namespace DrameNo.AS2805
 				// The length prefix is the count of ASCII characters before packing, which matches
 				// the digit count that Parse expects. Packed data, as Parse keeps it, gives its
 				// digit count and goes out as it is.
-				Utils.BinToBcd((long)(data.IsBCD ? data.BCDLength : this.data.Length),len,0,2);
+				Utils.BinToBcd(data.IsBCD ? data.BCDLength : this.data.Length,len,0,2);
 				message.Append(len);
 
 				// Build Data
@@ -237,7 +237,7 @@ namespace DrameNo.AS2805
 		public int Number
 		{get{return this.fieldNumber;}}
 		public bool IsNull
-		{get{return (this.data == null)?true:false;}}
+		{get{return this.data == null;}}
 		//------------------------------------------
 		// This property sets the data of the field.
 		//------------------------------------------
@@ -388,7 +388,7 @@ namespace DrameNo.AS2805
 				throw new Exception("Cannot cast as decimal. Field is empty.");
 			}
 			else
-				return (decimal)Utils.BcdToBin(field.data.RawData,0,field.maxWidth/2 + field.maxWidth%2);
+				return Utils.BcdToBin(field.data.RawData,0,field.maxWidth/2 + field.maxWidth%2);
 		}
 		//------------------------------------
 		// This method casts the field as int.

@@ -252,7 +252,7 @@ namespace DrameNo.AS2805
 			byte[] typeBytes = new byte[3];
 			// Four BCD digits fill two bytes; typeBytes has a spare third byte that is never
 			// appended.
-			Utils.BinToBcd((long)this.msgType, typeBytes, 0, 4);
+			Utils.BinToBcd(this.msgType, typeBytes, 0, 4);
 			message.Append(typeBytes, 0, 2);
 
 			// Skip over bitmap

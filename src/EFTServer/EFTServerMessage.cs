@@ -261,7 +261,7 @@ namespace DrameNo.EFTServer
 
 			// A frame that is not read field by field is stepped over whole, by the length in its
 			// header.
-			parseIndex = Math.Max((int)MSG_HEADER_LEN, message.RawData[0] + message.RawData[1] * 256);
+			parseIndex = Math.Max(MSG_HEADER_LEN, message.RawData[0] + message.RawData[1] * 256);
 			return false;
 		}
 

@@ -46,8 +46,8 @@ namespace DrameNo.Messaging
 			MessageData header = new MessageData(TPDUHeaderLength);
 			header.Append((byte)0x60);
 			// Write NII's
-			Utils.BinToBcd((long)destNII,header,1,4);
-			Utils.BinToBcd((long)sourceNII,header,3,4);;
+			Utils.BinToBcd(destNII,header,1,4);
+			Utils.BinToBcd(sourceNII,header,3,4);
 
 			return header;
 		}
