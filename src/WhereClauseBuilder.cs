@@ -475,11 +475,11 @@ namespace DrameNo
 
                     if (dateString.IndexOf('<') != -1)
                     {
-                        dateStart = dateString.Substring(s, e - s);
+                        dateEnd = dateString.Substring(s, e - s);
                     }
                     else if (dateString.IndexOf('>') != -1)
                     {
-                        dateEnd = dateString.Substring(s, e - s);
+                        dateStart = dateString.Substring(s, e - s);
                     }
 				}
 			}
@@ -488,8 +488,8 @@ namespace DrameNo
 			{
 				DateTime[] dateRange = new DateTime[2];
 				IFormatProvider format = new DateTimeFormatInfo();
-				dateRange.SetValue(DateTime.ParseExact(dateEnd,"yyMMdd HH:mm:ss",format), 0);
-				dateRange.SetValue(DateTime.ParseExact(dateStart,"yyMMdd HH:mm:ss",format), 1);
+				dateRange.SetValue(DateTime.ParseExact(dateStart,"yyMMdd HH:mm:ss",format), 0);
+				dateRange.SetValue(DateTime.ParseExact(dateEnd,"yyMMdd HH:mm:ss",format), 1);
 				return dateRange;
 			} 
 			return null;			
