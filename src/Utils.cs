@@ -432,7 +432,7 @@ namespace DrameNo
 		// Lifted straight from the spec
 		public static ushort GenCRC( string buf, int len )
 		{
-			ushort		data, i, cc;
+			ushort		bit, i, cc;
 			ushort		crc = 0xFFFF;
 
 			if (len == 0)
@@ -441,15 +441,15 @@ namespace DrameNo
 			i = 0;
 			do
 			{
-				data = 0;
+				bit = 0;
 				cc = (ushort)(0xff & buf[i++]);
-				while ( data < 8 )
+				while ( bit < 8 )
 				{
 					if ( ((crc & 1) ^ (cc & 1)) == 1 )
 						crc = (ushort)((crc >> 1) ^ 0x8408);
 					else
 						crc = (ushort)(crc >> 1);
-					data++;cc >>= 1;
+					bit++;cc >>= 1;
 				}
 			} while(--len != 0);
 

@@ -23,7 +23,7 @@ namespace DrameNo.Sockets
     }
     #endregion
     /// <summary>
-    /// Demonstration of C# socket client as a component.
+    /// A TCP socket client as a component.
     /// </summary>
     public class SocketClient : System.ComponentModel.Component
     {
@@ -127,18 +127,18 @@ namespace DrameNo.Sockets
         /// <summary>Used as a TimerCallback delegate.</summary>
         static void TimedOut(Object state)
         {
-            TimerExampleState tesTestState = (TimerExampleState)state;
-            if (tesTestState.tmr != null)
+            TimerState timerState = (TimerState)state;
+            if (timerState.timer != null)
             {
-                tesTestState.tmr.Dispose();
+                timerState.timer.Dispose();
             }
-            tesTestState.tmr = null;
+            timerState.timer = null;
         }
 
-        // Used as a objtate to the timeout and the "tmr"
-        class TimerExampleState
+        // The state handed to TimedOut: the timer that it disposes of.
+        class TimerState
         {
-            public System.Threading.Timer tmr;
+            public System.Threading.Timer timer;
         }
 
         /// <summary>
