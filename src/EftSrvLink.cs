@@ -388,8 +388,8 @@ namespace DrameNo
             if (data.Length < 62)
                 return false;
             int index = 6;
-            resp.MsgType = data.Substring(index, 1)[0];
-            index++;
+            resp.MsgType = data.Substring(index, MSG_TYPE_LEN)[0];
+            index += MSG_TYPE_LEN;
             resp.StreamID = data.Substring(index, STREAM_ID_LEN);
             index += STREAM_ID_LEN;
             resp.HostID = data.Substring(index, HOST_ID_LEN);

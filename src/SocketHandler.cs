@@ -135,7 +135,7 @@ namespace DrameNo
                 // A connection reset leaves bytesRead at 0, so it is handled as an ordinary
                 // disconnect. Any other socket error sets it to -1, which raises no event and
                 // starts no further receive.
-                if (socketErr.ErrorCode != 10054)
+                if (socketErr.ErrorCode != (int)SocketError.ConnectionReset)
                 {
                     bytesRead = -1;
                 }

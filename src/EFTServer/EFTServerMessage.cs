@@ -148,7 +148,7 @@ namespace DrameNo.EFTServer
 			message = new MessageData(len);
 			// Six zero bytes reserve the header, which is filled in below once the CRC over the
 			// body is known.
-			message.Append((byte)0,6);
+			message.Append((byte)0,MSG_HEADER_LEN);
 			message.Append((byte)clientID);
 			// StreamID must be set before any build, as it has no default and PadLeft on null
 			// throws.
@@ -157,7 +157,7 @@ namespace DrameNo.EFTServer
 			message.Append(licenseKey.PadLeft(LICENSE_KEY_LEN, ' '));
 			message.Append(messageData);
 
-			ushort crc = Utils.GenCRC(message.ToString(6,datalen), datalen);
+			ushort crc = Utils.GenCRC(message.ToString(MSG_HEADER_LEN,datalen), datalen);
 
 			// The length counts the header and is stored low byte first, so 48 gives bytes 48, 0.
 			message.Set((byte)(len % 256), 0);
