@@ -44,7 +44,9 @@ namespace DrameNo.Tests
                 }
             };
             handler.OnSendData += (s, e) => e.socket.Send(e.data.ToByteArray());
-            handler.OnDisconnected += (s, e) => { closed = e.endPoint; disconnected.Set(); };
+            // A client closed by an earlier test can still be reported here, so only this
+            // test's client counts.
+            handler.OnDisconnected += (s, e) => { if (e.endPoint.Equals(accepted)) { closed = e.endPoint; disconnected.Set(); } };
             new Thread(handler.Run) { IsBackground = true }.Start();
         }
 
