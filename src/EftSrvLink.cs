@@ -147,7 +147,7 @@ namespace DrameNo
         }
         protected bool StrToBool(string s)
         {
-            return (s == "0" || s == "false" ? false : true);
+            return s != "0" && s != "false";
         }
         protected string chrArrToStr(char[] chrArr)
         {
